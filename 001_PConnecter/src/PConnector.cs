@@ -40,7 +40,7 @@ namespace PConnecter
 
         private static void onLibraryChanged(Object o, librarychangeEventArgs e)
         {
-            RemoteMessage remoteMessage = new RemoteMessage(0, 2);
+            RemoteMessage remoteMessage = new RemoteMessage(1, 1);
             remoteMessage.putAttribute("data", CommandLibrary.getBytesRemoteCommand(e.commandDef));
             sendMessage(ConnID, DeviceID, 0, remoteMessage.getAllData());
         }
@@ -248,7 +248,9 @@ namespace PConnecter
             {
                 if (counter == null)
                 {
-                    IpcClientChannel ipcClient = new IpcClientChannel();
+                    IDictionary ipcClientProps = new System.Collections.Hashtable();
+                    ipcClientProps["name"] = "ipc client";
+                    IpcClientChannel ipcClient = new IpcClientChannel(ipcClientProps, null);
                     ChannelServices.RegisterChannel(ipcClient, false);
                     RemotingConfiguration.RegisterWellKnownClientType(typeof(IMyControler), "ipc://" + "PCPeregrinatoServicePort" + "/" + "pcperegrinato");
                     counter = (IMyControler)Activator.GetObject(typeof(IMyControler), "ipc://" + "PCPeregrinatoServicePort" + "/" + "pcperegrinato");

@@ -33,6 +33,9 @@ namespace PCPeregrinatoService.UI
 
         private void PerformTabControlLayout()
         {
+            // Focus leaves the pages first: Mono moves it out of a removed page into the tab control,
+            // which then fails on having no pages.
+            this.ActiveControl = tabControl1;
             tabControl1.Controls.Clear();
             tabControl1.SuspendLayout();
 
@@ -63,6 +66,10 @@ namespace PCPeregrinatoService.UI
                     }
 
                     list.Arrange();
+                    // Each rebuild attaches the handlers once; left attached too, they would double
+                    // with every completed search.
+                    Processings.connections[index].connection.EventSearchCompleted -= new PCPeregrinatoService.Connections.onSearchCompleted(onSearchCompleted);
+                    Processings.connections[index].connection.EventSearchDeviceFound -= new PCPeregrinatoService.Connections.onSearchDeviceFound(onSearchDeviceFound);
                     Processings.connections[index].connection.EventSearchCompleted += new PCPeregrinatoService.Connections.onSearchCompleted(onSearchCompleted);
                     Processings.connections[index].connection.EventSearchDeviceFound += new PCPeregrinatoService.Connections.onSearchDeviceFound(onSearchDeviceFound);
 
@@ -450,7 +457,7 @@ namespace PCPeregrinatoService.UI
 
         private void toolStripButton1_Click(object sender, EventArgs e)
         {
-            (new PCPeregrinatoService.UI.Dialogs.Settings().ShowDialog(this));
+            new PCPeregrinatoService.UI.Dialogs.Settings().ShowDialog(this);
 
         }
 
@@ -461,8 +468,16 @@ namespace PCPeregrinatoService.UI
 
         private void toolStripButton3_Click(object sender, EventArgs e)
         {
-            // This opens the plugins page in the default browser.
-            System.Diagnostics.Process.Start("http://www.connector-plugins.example");
+            // This opens the plugins page in the default browser. Mono finds no browser for a URL
+            // (it fails even where xdg-open is there), so xdg-open is asked directly then.
+            try
+            {
+                System.Diagnostics.Process.Start("http://www.connector-plugins.example");
+            }
+            catch (Exception)
+            {
+                System.Diagnostics.Process.Start("xdg-open", "http://www.connector-plugins.example");
+            }
 
         }
 

@@ -143,8 +143,10 @@ namespace PCPeregrinatoService.Tests
         public void StatusRefreshFollowsEachDevicesState()
         {
             TcpClient phone = Desk.IncomingPhone(window);
+            Assert.True(Desk.Until(() => Desk.Panel(window, 0).label2.Text == "CONNECTED"));
             phone.Close();
             Assert.True(Desk.Until(() => Desk.Panel(window, 0).button1.Text == "Connect"));
+            Assert.Equal(bluetooth.connection.remoteDevices[0].getAttribute(), Desk.Panel(window, 0).label2.Text);
         }
 
         [Fact]

@@ -1,5 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Text;
+using System.Threading;
+using InterfacesIPC;
 using PCPeregrinatoService.BlueConnector;
 using PCPeregrinatoService.Connections;
 
@@ -12,9 +20,11 @@ namespace PCPeregrinatoService.Supporting
     {
         public static List<Processing> connections = new List<Processing>();
 
+        static IpcChannel ipcChannel = null;
+
         /// <summary>
-        /// Builds the connections and applies each one's saved settings. A connection that cannot
-        /// be enabled stays off.
+        /// Builds the connections and applies each one's saved settings; a connection that cannot
+        /// be enabled stays off. Then hosts ControlClass for the plugins.
         /// </summary>
         public static void Initialise()
         {
@@ -29,6 +39,24 @@ namespace PCPeregrinatoService.Supporting
                     item.setEnabled(settings.get("Enabled", item.connection.ConnectorUUID));
                 }
                 catch (Exception) { }
+            }
+            RegisterIpcServer();
+        }
+
+        /// <summary>
+        /// The channel has a name of its own: under Mono most IPC channels are named "unix".
+        /// </summary>
+        internal static void RegisterIpcServer()
+        {
+            if (ipcChannel == null)
+            {
+                IDictionary ipcProps = new Hashtable();
+                ipcProps["name"] = "pcperegrinato";
+                ipcProps["authorizedGroup"] = "Everyone";
+                ipcProps["portName"] = "PCPeregrinatoServicePort";
+                ipcChannel = new IpcChannel(ipcProps, null, null);
+                ChannelServices.RegisterChannel(ipcChannel, false);
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(ControlClass), "pcperegrinato", WellKnownObjectMode.Singleton);
             }
         }
     }
@@ -109,11 +137,58 @@ namespace PCPeregrinatoService.Supporting
         }
 
         /// <summary>
-        /// Connects the device; one that is already connected stays as it is.
+        /// Connects the device, then reads what it sends; a device that is already connected is
+        /// read at once.
         /// </summary>
         public void startWork(RemoteDevice device)
         {
-            device.connect();
+            device.EventConnected -= new onConnectedHandler(onConnected);
+            device.EventConnected += new onConnectedHandler(onConnected);
+            if (device.isConnected())
+                startReading(device);
+            else
+                device.connect();
+        }
+
+        private void onConnected(object o, connectionEventArgs e)
+        {
+            startReading(e.remoteDevice);
+        }
+
+        private void startReading(RemoteDevice device)
+        {
+            Thread reader = new Thread(read);
+            reader.IsBackground = true;
+            reader.Start(device);
+        }
+
+        /// <summary>
+        /// Hands each frame that the device sends to its plugin. A frame for a plugin that is not
+        /// running is dropped; the end of the stream, or an error on it, ends the reading.
+        /// </summary>
+        private void read(object deviceObj)
+        {
+            RemoteDevice device = deviceObj as RemoteDevice;
+            try
+            {
+                Stream stream = device.getStream();
+                while (true)
+                {
+                    byte[] packageName = Frames.readValue(stream);
+                    byte[] data = Frames.readValue(stream);
+                    if (packageName == null || data == null)
+                        return;
+                    string name = Encoding.UTF8.GetString(packageName);
+                    string id = device.ConnId + "_" + device.DeviceId;
+                    try
+                    {
+                        IMyControler plugin = (IMyControler)Activator.GetObject(typeof(IMyControler), "ipc://PCPeregrinato_Plugin_" + name + "_" + id + "/" + id);
+                        plugin.DoFunction(device.ConnId, device.DeviceId, 0, name, data);
+                    }
+                    catch (Exception) { }
+                }
+            }
+            catch (Exception) { }
         }
     }
 }

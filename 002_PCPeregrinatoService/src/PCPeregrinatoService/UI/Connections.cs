@@ -442,6 +442,9 @@ namespace PCPeregrinatoService.UI
                             {
                                 sc.label1.Text = sc.label2.Text;
                             }
+                            // A connected device keeps "CONNECTED", as onConnected set it.
+                            if (rm.isConnected())
+                                sc.label2.Text = "CONNECTED";
                         }
                         else
                         {

@@ -44,10 +44,10 @@ namespace PCPeregrinatoService.Tests
             return window;
         }
 
-        /// Runs the window's messages until the condition holds; false after ten seconds.
-        public static bool Until(Func<bool> condition)
+        /// Runs the window's messages until the condition holds; false after the seconds given.
+        public static bool Until(Func<bool> condition, int seconds = 10)
         {
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end)
             {
                 Application.DoEvents();

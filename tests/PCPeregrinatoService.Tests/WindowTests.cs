@@ -66,6 +66,14 @@ namespace PCPeregrinatoService.Tests
             Assert.Equal("Phone", Desk.Panel(window, 0).label1.Text);
             Assert.Equal("AABBCCDDD432", Desk.Panel(window, 0).label2.Text);
             Assert.False(Desk.Tab(window).basic_Panel.pictureBox1.Visible);
+
+            // The next search rebuilds the tabs once, not once for each search before it.
+            int rebuilds = 0;
+            Desk.Find<TabControl>(window).First().ControlAdded += (o, e) => rebuilds++;
+            Desk.Tab(window).basic_Panel.button10.PerformClick();
+            Assert.True(Desk.Until(() => rebuilds == 1));
+            Assert.False(Desk.Until(() => rebuilds > 1, 1));
+            Assert.Single(Desk.Tab(window).scList.lbList);
         }
 
         [Fact]

@@ -71,7 +71,7 @@ namespace PConnecter {
         private byte[] toByte(int SIZE, int q) {
 
             if (SIZE == -1) {
-                SIZE = 0;
+                SIZE = 1;
                 while (q >= Math.Pow(256, SIZE)) {
                     SIZE++;
                 }

@@ -98,14 +98,14 @@ namespace PConnecter
             CommandDef pluginStatC = new CommandDef("PluginStat", new string[] {
                 "IsInstalled"
             });
-            pluginStatC.EventCommandReceived += new onCommandReceived(systemCommandAddToTable);
+            pluginStatC.EventCommandReceived += new onCommandReceived(systemCommandReport);
             rsystemCommandDef.Add(pluginStatC);
             ssystemCommandDef.Add(pluginStatC);
 
             CommandDef errorC = new CommandDef("Error", new string[] {
                 "Exception"
             });
-            errorC.EventCommandReceived += new onCommandReceived(systemCommandAddToTable);
+            errorC.EventCommandReceived += new onCommandReceived(systemCommandReport);
             rsystemCommandDef.Add(errorC);
             ssystemCommandDef.Add(errorC);
 
@@ -156,6 +156,14 @@ namespace PConnecter
         internal static void systemCommandAddToTable(Object o, onCommandReceivedEventArgs e) {
             byte[] data = e.remoteMessage.getAttributeValue("data");
             addRemoteCommand(data);
+        }
+
+        /**
+         * Reports the peer's plugin status or error on the console: the command's name, its attribute and the value as text.
+         */
+        internal static void systemCommandReport(Object o, onCommandReceivedEventArgs e) {
+            CommandDef cmd = e.remoteMessage.getCommand();
+            Console.WriteLine(cmd.COMMAND_NAME + " " + cmd.getAttributeString(0) + ": " + Encoding.UTF8.GetString(e.remoteMessage.getAttributeValue(0)));
         }
 
         internal static void systemCommandSetTable(Object o, onCommandReceivedEventArgs e) {

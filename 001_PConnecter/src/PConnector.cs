@@ -67,7 +67,7 @@ namespace PConnecter
             {
                 IDictionary ipcProps = new System.Collections.Hashtable();
                 ipcProps["name"] = "ipc";
-                ipcProps["authorizedGroup"] = "Everyone";
+                ipcProps["authorizedGroup"] = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
                 ipcProps["portName"] = "PCPeregrinato_Plugin_" + PackageName + "_" + ConnId + "_" + DeviceId;
                 ipcServer = new IpcServerChannel(ipcProps, null);
                 ChannelServices.RegisterChannel(ipcServer, false);
@@ -102,7 +102,10 @@ namespace PConnecter
         public static RemoteMessage dequeueRemoteMessage()
         {
 
-            return finalexecuteQueue.Dequeue();
+            lock (finalexecuteQueue)
+            {
+                return finalexecuteQueue.Dequeue();
+            }
         }
 
         /**
@@ -112,7 +115,9 @@ namespace PConnecter
         public static void sendMessage(RemoteMessage remoteMessage)
         {
             if (remoteMessage != null) {
-                finalexecuteQueue.Enqueue(remoteMessage);
+                lock (finalexecuteQueue) {
+                    finalexecuteQueue.Enqueue(remoteMessage);
+                }
             }
 
             while (true) {
@@ -143,24 +148,36 @@ namespace PConnecter
             if (asyncexecuteQueue == null) {
                 asyncexecuteQueue = new Queue<int>();
             }
-            asyncexecuteQueue.Enqueue(remoteMessageFunction);
+            lock (asyncexecuteQueue) {
+                asyncexecuteQueue.Enqueue(remoteMessageFunction);
 
-            if ((processThread == null || !processThread.IsAlive)) {
-                processThread = new System.Threading.Thread(AsyncProcess);
-                processThread.Start();
+                if ((processThread == null || !processThread.IsAlive)) {
+                    processThread = new System.Threading.Thread(AsyncProcess);
+                    processThread.Start();
+                }
             }
         }
 
+        /**
+         * Processes the queued functions until the queue is empty; a function queued after that starts a new thread.
+         */
         static void AsyncProcess() {
-            if (asyncexecuteQueue != null && asyncexecuteQueue.Count != 0) {
+            while (asyncexecuteQueue != null) {
+                int remoteMessageFunction;
+                lock (asyncexecuteQueue) {
+                    if (asyncexecuteQueue.Count == 0) {
+                        processThread = null;
+                        break;
+                    }
+                    remoteMessageFunction = asyncexecuteQueue.Dequeue();
+                }
                 count++;
                 Max = (count > Max) ? count : Max;
-                int remoteMessageFunction = asyncexecuteQueue.Dequeue();
                 RemoteMessage rmBuilder = ((AsyncRemoteMessageFunction)CommandLibrary.asyncRemoteFunctions[remoteMessageFunction])();
                 RemoteMessage fRemoteMessage = rmBuilder as RemoteMessage;
                 sendMessage(fRemoteMessage);
             }
-            processThread.Abort();
+            Thread.CurrentThread.Abort();
         }
 
 
@@ -181,7 +198,10 @@ namespace PConnecter
                 {
                     try
                     {
-                        RemoteMessage re = finalexecuteQueue.Dequeue();
+                        RemoteMessage re;
+                        lock (finalexecuteQueue) {
+                            re = finalexecuteQueue.Dequeue();
+                        }
                         if (re != null)
                         {
                             sendMessage(ConnID, DeviceID, 0, re.getAllData());
@@ -219,6 +239,7 @@ namespace PConnecter
 
                     }
                     catch (Exception e) {
+                        return 0;
                     }
                     return 1;
                     }

@@ -58,11 +58,13 @@ namespace PConnecter
 
         public CommandDef getCommand()
         {
-            return CommandLibrary.getCommand(0, ID);
+            return CommandLibrary.getCommand(type, ID);
         }
 
         public void setCommand(int type, int ID)
         {
+            this.type = type;
+            this.ID = ID;
             int attributeCount = CommandLibrary.getCommand(type, ID).getAttributeSize();
             attributeHashtable = new List<byte[]>();
             for (int i = 0; i < attributeCount; i++)

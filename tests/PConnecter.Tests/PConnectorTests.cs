@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using System.Threading;
 using PConnecter;
@@ -97,6 +98,53 @@ namespace PConnecter.Tests
             Call again = fixture.program.Take(7);
             Assert.NotNull(again);
             Assert.Equal(PeerWire.Message(7, new byte[] { 2 }), again.data);
+
+            // An ack that comes while another handshake's message is being built is answered too.
+            CommandLibrary.registerHandshake("reply", () =>
+            {
+                Thread.Sleep(1000);
+                return new RemoteMessage("reply", 1);
+            });
+            Assert.NotNull(fixture.program.Take(5));
+            fixture.send(PeerWire.Message(4, new byte[] { 7 }));
+            Assert.NotNull(fixture.program.Take(6));
+            Call third = fixture.program.Take(7);
+            Assert.NotNull(third);
+            Assert.Equal(PeerWire.Message(7, new byte[] { 3 }), third.data);
+        }
+
+        [Fact]
+        public void MessageFollowsTheCommandAndTypeItIsSetTo()
+        {
+            RemoteMessage message = new RemoteMessage("reply", 1);
+            Assert.Equal("reply", message.getCommand().COMMAND_NAME);
+            message.setCommand(1, CommandLibrary.getCommandID(1, "status"));
+            message.putAttribute("value", new byte[] { 9 });
+            Assert.Equal("status", message.getCommand().COMMAND_NAME);
+            Assert.Equal(new byte[] { 9 }, message.getAttributeValue("value"));
+        }
+
+        [Fact]
+        public void PluginStatusAndErrorFromThePeerAreReportedAndAddNoCommand()
+        {
+            int size = CommandLibrary.getSize(1);
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                fixture.send(PeerWire.Message(2, PeerWire.Text("1")));
+                fixture.send(PeerWire.Message(3, PeerWire.Text("boom")));
+                for (int i = 0; i < 50 && !(output.ToString().Contains("PluginStat") && output.ToString().Contains("Error")); i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("PluginStat IsInstalled: 1", output.ToString());
+            Assert.Contains("Error Exception: boom", output.ToString());
+            Assert.Equal(size, CommandLibrary.getSize(1));
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace PCPeregrinatoService.Supporting
             {
                 IDictionary ipcProps = new Hashtable();
                 ipcProps["name"] = "pcperegrinato";
-                ipcProps["authorizedGroup"] = "Everyone";
+                ipcProps["authorizedGroup"] = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
                 ipcProps["portName"] = "PCPeregrinatoServicePort";
                 ipcChannel = new IpcChannel(ipcProps, null, null);
                 ChannelServices.RegisterChannel(ipcChannel, false);

@@ -133,6 +133,16 @@ namespace PCPeregrinatoService.Tests
                 Assert.Single(bluetooth.connection.remoteDevices);
                 Assert.True(bluetooth.connection.remoteDevices[0].isConnected());
                 Assert.Equal("Disconnect", Desk.Panel(window, 0).button1.Text);
+
+                // Two that connect before the next refresh each get their own panel.
+                using (TcpClient second = new TcpClient("127.0.0.1", Desk.RADIO_PORT))
+                using (TcpClient third = new TcpClient("127.0.0.1", Desk.RADIO_PORT))
+                {
+                    Assert.True(Desk.Until(() => Desk.Panel(window, 2) != null));
+                    Desk.Panel(window, 1).button1.PerformClick();
+                    Assert.False(bluetooth.connection.remoteDevices[1].isConnected());
+                    Assert.True(bluetooth.connection.remoteDevices[2].isConnected());
+                }
             }
         }
 

@@ -64,7 +64,9 @@ namespace PCPeregrinatoService.BlueConnector
         public override string getName()
         {
             BluetoothClient bc = new BluetoothClient();
-            return bc.GetRemoteMachineName(mmDevice.Address);
+            string name = bc.GetRemoteMachineName(mmDevice.Address);
+            bc.Close();
+            return name;
         }
 
         public override string getAttribute()

@@ -36,7 +36,11 @@ namespace PCPeregrinatoService.UI
             // Focus leaves the pages first: Mono moves it out of a removed page into the tab control,
             // which then fails on having no pages.
             this.ActiveControl = tabControl1;
+            Control[] oldPages = new Control[tabControl1.Controls.Count];
+            tabControl1.Controls.CopyTo(oldPages, 0);
             tabControl1.Controls.Clear();
+            foreach (Control page in oldPages)
+                page.Dispose();
             tabControl1.SuspendLayout();
 
             for (int index = 0; index < Processings.connections.Count; index++)
@@ -155,12 +159,19 @@ namespace PCPeregrinatoService.UI
             scpan.PerformLayout();
 
             // This index pair lets onConnected, onDisconnected and onError find this device's
-            // panel: the tab index, then the panel's position in that tab's scList.
+            // panel: the tab index, then the panel's position in that tab's scList. A rebuild attaches
+            // the handlers once.
             Processings.connections[indexCon].connection.remoteDevices[index].tagObject = new int[] { indexCon, index };
+            Processings.connections[indexCon].connection.remoteDevices[index].EventConnected
+                -= new PCPeregrinatoService.Connections.onConnectedHandler(onConnected);
             Processings.connections[indexCon].connection.remoteDevices[index].EventConnected
                 += new PCPeregrinatoService.Connections.onConnectedHandler(onConnected);
             Processings.connections[indexCon].connection.remoteDevices[index].EventDisconnected
+                -= new PCPeregrinatoService.Connections.onDisconnectedHandler(onDisconnected);
+            Processings.connections[indexCon].connection.remoteDevices[index].EventDisconnected
                 += new PCPeregrinatoService.Connections.onDisconnectedHandler(onDisconnected);
+            Processings.connections[indexCon].connection.remoteDevices[index].EventError
+                -= new PCPeregrinatoService.Connections.onErrorHandler(onError);
             Processings.connections[indexCon].connection.remoteDevices[index].EventError
                 += new PCPeregrinatoService.Connections.onErrorHandler(onError);
             return scpan;
@@ -318,8 +329,9 @@ namespace PCPeregrinatoService.UI
         {
             try
             {
-                // The search is started or stopped before setEnabled is called. StartSearch does
+                // setEnabled comes before the search is started or stopped, because StartSearch does
                 // nothing while the connection is disabled.
+                Processings.connections[(int)((sender as CheckBox).Tag)].setEnabled((sender as CheckBox).Checked);
                 if ((sender as CheckBox).Checked)
                 {
                     StartSearch((int)((sender as CheckBox).Tag));
@@ -328,7 +340,6 @@ namespace PCPeregrinatoService.UI
                 {
                     StopSearch((int)((sender as CheckBox).Tag));
                 }
-                Processings.connections[(int)((sender as CheckBox).Tag)].setEnabled((sender as CheckBox).Checked);
             }
             catch (Exception) { }
             try
@@ -419,7 +430,7 @@ namespace PCPeregrinatoService.UI
 
         /// <summary>
         /// This runs every 2000 ms. Panels are matched to devices by index. Devices with no panel
-        /// yet get one, built from the last entry of their connection's list. Any exception ends
+        /// yet get one, built for that device. Any exception ends
         /// the current tick, and if it fires before the tabs exist, that tick is dropped.
         /// </summary>
         private void InterfaceTimer_Tick(object sender, EventArgs e)
@@ -449,7 +460,7 @@ namespace PCPeregrinatoService.UI
                         else
                         {
                             RemoteDevice rm = Processings.connections[i].connection.remoteDevices[j];
-                            ScPanel sc = getDevicePanel(rm.ConnId, Processings.connections[rm.ConnId].connection.remoteDevices.Count - 1);
+                            ScPanel sc = getDevicePanel(rm.ConnId, j);
                             (tabControl1.TabPages[rm.ConnId] as TabPageConnection).scList.Add(sc);
                         }
                     }

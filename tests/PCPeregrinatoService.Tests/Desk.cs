@@ -117,15 +117,17 @@ namespace PCPeregrinatoService.Tests
             Tab(window).basic_Panel.button2.PerformClick();
         }
 
-        /// Enables the connection, allows incoming connections, and connects to the radio's port
-        /// as a phone would; the window lists the phone.
+        /// Enables the connection, waits for the search that this starts, allows incoming
+        /// connections, and connects to the radio's port as a phone would; the window lists the
+        /// phone after the remembered one.
         public static TcpClient IncomingPhone(Form window)
         {
             Tab(window).basic_Panel.checkBox2.Checked = true;
+            Until(() => !Tab(window).basic_Panel.pictureBox1.Visible);
             Tab(window).basic_Panel.checkBox1.Checked = true;
             TcpClient phone = new TcpClient();
             phone.Connect("127.0.0.1", RADIO_PORT);
-            Until(() => Panel(window, 0) != null && Panel(window, 0).button1.Text == "Disconnect");
+            Until(() => Panel(window, 1) != null && Panel(window, 1).button1.Text == "Disconnect");
             return phone;
         }
 

@@ -130,18 +130,18 @@ namespace PCPeregrinatoService.Tests
         {
             using (TcpClient phone = Desk.IncomingPhone(window))
             {
-                Assert.Single(bluetooth.connection.remoteDevices);
-                Assert.True(bluetooth.connection.remoteDevices[0].isConnected());
-                Assert.Equal("Disconnect", Desk.Panel(window, 0).button1.Text);
+                Assert.Equal(2, bluetooth.connection.remoteDevices.Count);
+                Assert.True(bluetooth.connection.remoteDevices[1].isConnected());
+                Assert.Equal("Disconnect", Desk.Panel(window, 1).button1.Text);
 
                 // Two that connect before the next refresh each get their own panel.
                 using (TcpClient second = new TcpClient("127.0.0.1", Desk.RADIO_PORT))
                 using (TcpClient third = new TcpClient("127.0.0.1", Desk.RADIO_PORT))
                 {
-                    Assert.True(Desk.Until(() => Desk.Panel(window, 2) != null));
-                    Desk.Panel(window, 1).button1.PerformClick();
-                    Assert.False(bluetooth.connection.remoteDevices[1].isConnected());
-                    Assert.True(bluetooth.connection.remoteDevices[2].isConnected());
+                    Assert.True(Desk.Until(() => Desk.Panel(window, 3) != null));
+                    Desk.Panel(window, 2).button1.PerformClick();
+                    Assert.False(bluetooth.connection.remoteDevices[2].isConnected());
+                    Assert.True(bluetooth.connection.remoteDevices[3].isConnected());
                 }
             }
         }
@@ -161,10 +161,10 @@ namespace PCPeregrinatoService.Tests
         public void StatusRefreshFollowsEachDevicesState()
         {
             TcpClient phone = Desk.IncomingPhone(window);
-            Assert.True(Desk.Until(() => Desk.Panel(window, 0).label2.Text == "CONNECTED"));
+            Assert.True(Desk.Until(() => Desk.Panel(window, 1).label2.Text == "CONNECTED"));
             phone.Close();
-            Assert.True(Desk.Until(() => Desk.Panel(window, 0).button1.Text == "Connect"));
-            Assert.Equal(bluetooth.connection.remoteDevices[0].getAttribute(), Desk.Panel(window, 0).label2.Text);
+            Assert.True(Desk.Until(() => Desk.Panel(window, 1).button1.Text == "Connect"));
+            Assert.Equal(bluetooth.connection.remoteDevices[1].getAttribute(), Desk.Panel(window, 1).label2.Text);
         }
 
         [Fact]

@@ -122,15 +122,20 @@ namespace PCPeregrinatoService.Supporting
 
         /// <summary>
         /// A device that the listener accepted takes the place of an equal one, or joins the list,
-        /// and its work starts.
+        /// and its work starts. Accepts end on pool threads, two at once when two devices connect
+        /// together, so the list is locked.
         /// </summary>
         private void onDeviceFound(object sender, DeviceFoundEventArgs e)
         {
-            int index = connection.remoteDevices.addRemoteDevice(e.remoteDevice);
-            if (index == -1)
-                index = connection.remoteDevices.Count - 1;
-            else
-                connection.remoteDevices[index] = e.remoteDevice;
+            int index;
+            lock (connection.remoteDevices)
+            {
+                index = connection.remoteDevices.addRemoteDevice(e.remoteDevice);
+                if (index == -1)
+                    index = connection.remoteDevices.Count - 1;
+                else
+                    connection.remoteDevices[index] = e.remoteDevice;
+            }
             e.remoteDevice.ConnId = connection.ConnID;
             e.remoteDevice.DeviceId = index;
             startWork(e.remoteDevice);

@@ -91,10 +91,10 @@ namespace PConnecter {
 
         private int itob(byte b) {
             if (b >= 0) {
-                return (int)b;
+                return b;
             }
             else {
-                return (256 + (int)b);
+                return 256 + b;
             }
         }
     }

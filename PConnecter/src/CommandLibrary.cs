@@ -330,25 +330,25 @@ namespace PConnecter
             try {
                 System.IO.MemoryStream stream = new System.IO.MemoryStream();
                 byte[] commandData = Encoding.UTF8.GetBytes(cmd.COMMAND_NAME);
-                byte[] commandDataSize = toByte(-1, (int)commandData.Length);
+                byte[] commandDataSize = toByte(-1, commandData.Length);
                 byte commandDataSizeSize = (byte)commandDataSize.Length;
                 stream.WriteByte(commandDataSizeSize); //command value size
-                stream.Write(commandDataSize,0,(int)commandDataSize.Length);
-                stream.Write(commandData,0,(int)commandData.Length);
+                stream.Write(commandDataSize,0,commandDataSize.Length);
+                stream.Write(commandData,0,commandData.Length);
 
                 byte[] sAddresingBits = toByte(1, cmd.ADDRESSING_BITS);
-                stream.Write(sAddresingBits, 0, (int)sAddresingBits.Length);
+                stream.Write(sAddresingBits, 0, sAddresingBits.Length);
 
                 //Attributes.
                 for (int i=0; i<cmd.getAttributeSize(); i++) {
                     byte[] attID = toByte(cmd.ADDRESSING_BITS, i);
                     stream.Write(attID, 0, attID.Length);
                     byte[] value = Encoding.UTF8.GetBytes(cmd.getAttributeString(i));
-                    byte[] sValuesData = toByte(-1, (int)value.Length);
+                    byte[] sValuesData = toByte(-1, value.Length);
                     byte sValuesSize = (byte)sValuesData.Length;
                     stream.WriteByte(sValuesSize); //command value size
-                    stream.Write(sValuesData,0,(int)sValuesData.Length);
-                    stream.Write(value,0,(int)value.Length);
+                    stream.Write(sValuesData,0,sValuesData.Length);
+                    stream.Write(value,0,value.Length);
                 }
                 stream.Flush();
                 byte[] result = stream.ToArray();
@@ -375,11 +375,11 @@ namespace PConnecter
                     stream.Write(ID, 0, ID.Length);
 
                     byte[] cmdData = getBytesRemoteCommand(commands[i]);
-                    byte[] cmdDataSize = toByte(-1, (int)cmdData.Length);
+                    byte[] cmdDataSize = toByte(-1, cmdData.Length);
                     byte cmdDataSizeSize = (byte)cmdDataSize.Length;
                     stream.WriteByte(cmdDataSizeSize); //command value size
-                    stream.Write(cmdDataSize,0,(int)cmdDataSize.Length);
-                    stream.Write(cmdData,0,(int)cmdData.Length);
+                    stream.Write(cmdDataSize,0,cmdDataSize.Length);
+                    stream.Write(cmdData,0,cmdData.Length);
                     stream.Flush();
                 }
                 stream.Flush();
@@ -403,7 +403,7 @@ namespace PConnecter
             int commandDataSizeSize = itob(data[p++]);
 
             for (int i = 0; i < commandDataSizeSize; i++) {
-                commandDataSize = commandDataSize + (int)Math.Pow(256, i) * (int)itob(data[p++]);
+                commandDataSize = commandDataSize + (int)Math.Pow(256, i) * itob(data[p++]);
             }
 
             byte[] commandData = new byte[commandDataSize];
@@ -412,8 +412,7 @@ namespace PConnecter
                 commandData[i] = data[p++];
             }
 
-            CommandDef cmd = null;
-            cmd = new CommandDef(Encoding.UTF8.GetString(commandData));
+            CommandDef cmd = new CommandDef(Encoding.UTF8.GetString(commandData));
 
             int sAddresingBits = itob(data[p++]);
 
@@ -504,10 +503,10 @@ namespace PConnecter
 
         private static int itob(byte b) {
             if (b >= 0) {
-                return (int)b;
+                return b;
             }
             else {
-                return (256 + (int)b);
+                return 256 + b;
             }
         }
     }

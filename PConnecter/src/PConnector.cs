@@ -173,9 +173,7 @@ namespace PConnecter
                 }
                 count++;
                 Max = (count > Max) ? count : Max;
-                RemoteMessage rmBuilder = ((AsyncRemoteMessageFunction)CommandLibrary.asyncRemoteFunctions[remoteMessageFunction])();
-                RemoteMessage fRemoteMessage = rmBuilder as RemoteMessage;
-                sendMessage(fRemoteMessage);
+                sendMessage(((AsyncRemoteMessageFunction)CommandLibrary.asyncRemoteFunctions[remoteMessageFunction])());
             }
             Thread.CurrentThread.Abort();
         }

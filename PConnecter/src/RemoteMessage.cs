@@ -142,11 +142,11 @@ namespace PConnecter
                 for (int i = 0; i < attributeHashtable.Count; i++)
                 {
                     byte[] value = attributeHashtable[i];
-                    byte[] sValuesData = toByte(-1, (int)value.Length);
+                    byte[] sValuesData = toByte(-1, value.Length);
                     byte sValuesSize = (byte)sValuesData.Length;
                     stream.WriteByte(sValuesSize); //command value size
-                    stream.Write(sValuesData, 0, (int)sValuesData.Length);
-                    stream.Write(value, 0, (int)value.Length);
+                    stream.Write(sValuesData, 0, sValuesData.Length);
+                    stream.Write(value, 0, value.Length);
                 }
                 stream.Flush();
                 result = stream.ToArray();
@@ -189,11 +189,11 @@ namespace PConnecter
         {
             if (b >= 0)
             {
-                return (int)b;
+                return b;
             }
             else
             {
-                return (256 + (int)b);
+                return 256 + b;
             }
         }
         protected void setAllData(byte[] data)
@@ -216,8 +216,7 @@ namespace PConnecter
                 int valueSize = 0;
                 for (int i = 0; i < sValueSize; i++)
                 {
-                    byte dataP = data[p++];
-                    valueSize = valueSize + (int)Math.Pow(256, i) * itob(dataP);
+                    valueSize = valueSize + (int)Math.Pow(256, i) * itob(data[p++]);
                 }
                 byte[] value = new byte[valueSize];
 

@@ -18,7 +18,7 @@ namespace PConnecter
      */
     public class CommandLibrary{
         //For every command (system or other), there must be a CommendDef object (including system commands).
-        private const int COMMAND_RECEVIED = 0;
+        private const int COMMAND_RECEIVED = 0;
         private const int COMMAND_SEND = 1;
 
         /**
@@ -184,7 +184,7 @@ namespace PConnecter
 
         /**
          * Getting a command specification from the library.
-         * @param type  <code>COMMAND_RECEVIED</code> command specification for received packages.
+         * @param type  <code>COMMAND_RECEIVED</code> command specification for received packages.
          *              <code>COMMAND_SEND</code> command specification for sent packages.
          * @param x     the ID for the command.
          * @return      the command specification of the requested ID.
@@ -196,7 +196,7 @@ namespace PConnecter
             if (x < NO_OF_SYSTEMCOMMAND) {
 
                 switch (type) {
-                    case COMMAND_RECEVIED:
+                    case COMMAND_RECEIVED:
                         result = rsystemCommandDef[x];
                         break;
                     case COMMAND_SEND:
@@ -206,7 +206,7 @@ namespace PConnecter
             }
             else {
                 switch (type) {
-                    case COMMAND_RECEVIED:
+                    case COMMAND_RECEIVED:
                         result = commands[x - NO_OF_SYSTEMCOMMAND];
                         break;
                     case COMMAND_SEND:
@@ -224,7 +224,7 @@ namespace PConnecter
         public static CommandDef getCommand(int type, string COMMAND_NAME) {
 
             switch (type) {
-                case COMMAND_RECEVIED:
+                case COMMAND_RECEIVED:
                     foreach (CommandDef cmd in commands) {
                         if (cmd.COMMAND_NAME == COMMAND_NAME) {
                             return cmd;
@@ -244,19 +244,19 @@ namespace PConnecter
 
         /**
          * Getting the ID of the command.
-         * @param type  <code>COMMAND_RECEVIED</code> finds the command id from the command specification in the 
+         * @param type  <code>COMMAND_RECEIVED</code> finds the command id from the command specification in the 
          *              library of the commands that are received.
          *              <code>COMMAND_SEND</code> finds the command id from the command specification in the 
          *              library of the commands that are sent.
          * @param COMMAND_NAME  The name of the command.
          * @return      the ID of the matching command.
          * @see <code>CommandLibrary.COMMAND_RECEIVED</code>
-         * @see <code>CommandLibrary.COMMAND_SENT</code>
+         * @see <code>CommandLibrary.COMMAND_SEND</code>
          */
         public static int getCommandID(int type, string COMMAND_NAME) {
 
             switch (type) {
-                case COMMAND_RECEVIED:
+                case COMMAND_RECEIVED:
                     for (int i = 0; i < commands.Count; i++) {
                         if (commands[i].COMMAND_NAME == COMMAND_NAME) {
                             return i+NO_OF_SYSTEMCOMMAND;
@@ -276,18 +276,18 @@ namespace PConnecter
 
         /**
          * Return the number of commands that are defined in the command library.
-         * @param type  <code>COMMAND_RECEVIED</code> the number of commands defined in the 
+         * @param type  <code>COMMAND_RECEIVED</code> the number of commands defined in the 
          *              command specification for the received commands.
          *              <code>COMMAND_SEND</code> the number of commands defined in the command 
          *              specification for the sent commands.
          * @return      the number of command defined.
-         * @see <code>CommandLibrary.COMMAND_RECEVIED</code>
+         * @see <code>CommandLibrary.COMMAND_RECEIVED</code>
          * @see <code>CommandLibrary.COMMAND_SEND</code>
          */
         public static int getSize(int type) {
             int cmdSize = -1;
             switch (type) {
-                case COMMAND_RECEVIED :
+                case COMMAND_RECEIVED :
                     cmdSize = commands.Count;
                     break;
                 case COMMAND_SEND :

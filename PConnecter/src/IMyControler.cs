@@ -12,6 +12,6 @@ namespace InterfacesIPC
          * Hands over the byte representation of a remote message.
          * @return 1 if the message has been handed over, 0 otherwise.
          */
-        int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytesd);
+        int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytes);
     }
 }

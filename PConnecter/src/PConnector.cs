@@ -24,7 +24,7 @@ namespace PConnecter
 
         public static void Initialise(String packageName, int ConnId, int DeviceId)
         {
-            serialsier.DoWork += new System.ComponentModel.DoWorkEventHandler(bwasync_DoWork);
+            serialiser.DoWork += new System.ComponentModel.DoWorkEventHandler(bwasync_DoWork);
             finalexecuteQueue = new Queue<RemoteMessage>();
             PackageName = packageName;
             ConnID = ConnId;
@@ -57,7 +57,7 @@ namespace PConnecter
             }
         }
 
-        static BackgroundWorker serialsier = new BackgroundWorker();
+        static BackgroundWorker serialiser = new BackgroundWorker();
 
         static IpcServerChannel ipcServer = null;
 
@@ -122,8 +122,8 @@ namespace PConnecter
 
             while (true) {
                 try {
-                    if (!serialsier.IsBusy)
-                        serialsier.RunWorkerAsync();
+                    if (!serialiser.IsBusy)
+                        serialiser.RunWorkerAsync();
                     break;
                 } catch (Exception e) {
                     continue;
@@ -212,7 +212,7 @@ namespace PConnecter
             }
         }
 
-        static IMyControler counter = null;
+        static IMyControler program = null;
 
         [Serializable]
         public class ControlClass : MarshalByRefObject, IMyControler
@@ -222,18 +222,18 @@ namespace PConnecter
              * @return 1 if the received message has been handed over for execution.
              * @return 0 otherwise.
              */
-            public int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytesd)
+            public int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytes)
             {
                 if (InstanceId != -1)
                 {
-                    if (rmBytesd != null)
+                    if (rmBytes != null)
                     {
                     
                 try
                     {
-                        RemoteMessage rmReceived = new RemoteMessage(rmBytesd, 0);
-                        Thread cmd2Thread = new Thread(executeReceivedMessage);
-                        cmd2Thread.Start(rmReceived);
+                        RemoteMessage rmReceived = new RemoteMessage(rmBytes, 0);
+                        Thread executeThread = new Thread(executeReceivedMessage);
+                        executeThread.Start(rmReceived);
 
                     }
                     catch (Exception e) {
@@ -265,14 +265,14 @@ namespace PConnecter
         {
             try
             {
-                if (counter == null)
+                if (program == null)
                 {
                     IDictionary ipcClientProps = new System.Collections.Hashtable();
                     ipcClientProps["name"] = "ipc client";
                     IpcClientChannel ipcClient = new IpcClientChannel(ipcClientProps, null);
                     ChannelServices.RegisterChannel(ipcClient, false);
                     RemotingConfiguration.RegisterWellKnownClientType(typeof(IMyControler), "ipc://" + "PCPeregrinatoServicePort" + "/" + "pcperegrinato");
-                    counter = (IMyControler)Activator.GetObject(typeof(IMyControler), "ipc://" + "PCPeregrinatoServicePort" + "/" + "pcperegrinato");
+                    program = (IMyControler)Activator.GetObject(typeof(IMyControler), "ipc://" + "PCPeregrinatoServicePort" + "/" + "pcperegrinato");
                 }
             }
             catch (Exception e)
@@ -298,7 +298,7 @@ namespace PConnecter
          */
         private static void sendMessage(int ConnID, int DeviceID, int InstanceId, byte[] cmd)
         {
-            counter.DoFunction(ConnID, DeviceID, InstanceId, PackageName, cmd);
+            program.DoFunction(ConnID, DeviceID, InstanceId, PackageName, cmd);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PConnecter
     public class RemoteMessage
     {
         internal int ID;
-        List<byte[]> attributeHashtable;
+        List<byte[]> attributeValues;
         int type;
 
         internal RemoteMessage(int ID, int type)
@@ -25,10 +25,10 @@ namespace PConnecter
             this.type = type;
             this.ID = ID;
             int attributeCount = CommandLibrary.getCommand(type, ID).getAttributeSize();
-            attributeHashtable = new List<byte[]>();
+            attributeValues = new List<byte[]>();
             for (int i = 0; i < attributeCount; i++)
             {
-                attributeHashtable.Add(new byte[] { });
+                attributeValues.Add(new byte[] { });
             }
         }
 
@@ -43,10 +43,10 @@ namespace PConnecter
 
             int attributeCount = CommandLibrary.getCommand(type, ID).getAttributeSize();
 
-            attributeHashtable = new List<byte[]>();
+            attributeValues = new List<byte[]>();
             for (int i = 0; i < attributeCount; i++)
             {
-                attributeHashtable.Add(new byte[] { });
+                attributeValues.Add(new byte[] { });
             }
         }
 
@@ -66,10 +66,10 @@ namespace PConnecter
             this.type = type;
             this.ID = ID;
             int attributeCount = CommandLibrary.getCommand(type, ID).getAttributeSize();
-            attributeHashtable = new List<byte[]>();
+            attributeValues = new List<byte[]>();
             for (int i = 0; i < attributeCount; i++)
             {
-                attributeHashtable.Add(new byte[] { });
+                attributeValues.Add(new byte[] { });
             }
         }
 
@@ -88,7 +88,7 @@ namespace PConnecter
             int key = cmd.getAttributeIndex(attributeName);
             if (key != -1)
             {
-                attributeHashtable[key] = value;
+                attributeValues[key] = value;
             }
         }
 
@@ -97,7 +97,7 @@ namespace PConnecter
          * @param key
          */
         public void putAttribute(int key, byte[] value) {
-            attributeHashtable[key] = value;
+            attributeValues[key] = value;
         }
 
         /**
@@ -111,7 +111,7 @@ namespace PConnecter
             int key = cmd.getAttributeIndex(attributeName);
             if (key != -1)
             {
-                return attributeHashtable[key];
+                return attributeValues[key];
             }
 
             return null;
@@ -123,7 +123,7 @@ namespace PConnecter
          */
         public byte[] getAttributeValue(int index)
         {
-            return attributeHashtable[index];
+            return attributeValues[index];
         }
 
         /**
@@ -139,9 +139,9 @@ namespace PConnecter
                 System.IO.MemoryStream stream = new System.IO.MemoryStream();
                 stream.Write(sID, 0, sID.Length);
 
-                for (int i = 0; i < attributeHashtable.Count; i++)
+                for (int i = 0; i < attributeValues.Count; i++)
                 {
-                    byte[] value = attributeHashtable[i];
+                    byte[] value = attributeValues[i];
                     byte[] sValuesData = toByte(-1, value.Length);
                     byte sValuesSize = (byte)sValuesData.Length;
                     stream.WriteByte(sValuesSize); //command value size
@@ -199,7 +199,7 @@ namespace PConnecter
         protected void setAllData(byte[] data)
         {
 
-            attributeHashtable = new List<byte[]>();
+            attributeValues = new List<byte[]>();
             int p = 0;
             ID = 0;
             for (int i = 0; i < CommandLibrary.ADDRESSING_BYTES; i++)
@@ -225,7 +225,7 @@ namespace PConnecter
                     value[i] = data[p++];
                 }
 
-                attributeHashtable.Add(value);
+                attributeValues.Add(value);
             }
         }
     }

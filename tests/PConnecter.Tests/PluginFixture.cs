@@ -22,11 +22,11 @@ namespace PConnecter.Tests
     {
         readonly List<Call> calls = new List<Call>();
 
-        public int DoFunction(int ConnID, int DeviceID, int InstanceId, string packageName, byte[] rmBytesd)
+        public int DoFunction(int ConnID, int DeviceID, int InstanceId, string packageName, byte[] rmBytes)
         {
             lock (calls)
             {
-                calls.Add(new Call { ConnID = ConnID, DeviceID = DeviceID, packageName = packageName, data = rmBytesd });
+                calls.Add(new Call { ConnID = ConnID, DeviceID = DeviceID, packageName = packageName, data = rmBytes });
                 Monitor.PulseAll(calls);
             }
             return 1;

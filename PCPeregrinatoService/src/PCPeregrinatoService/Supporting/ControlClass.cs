@@ -11,10 +11,10 @@ namespace PCPeregrinatoService.Supporting
     public class ControlClass : MarshalByRefObject, IMyControler
     {
         /// <summary>
-        /// Writes one frame (packageName, rmBytesd) to the device's stream.
+        /// Writes one frame (packageName, rmBytes) to the device's stream.
         /// </summary>
         /// <returns>1 if it was written; 0 when there is no such device or it is not connected.</returns>
-        public int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytesd)
+        public int DoFunction(int ConnID, int DeviceID, int InstanceId, String packageName, byte[] rmBytes)
         {
             try
             {
@@ -23,7 +23,7 @@ namespace PCPeregrinatoService.Supporting
                     return 0;
                 lock (device)
                 {
-                    Frames.write(device.getStream(), packageName, rmBytesd);
+                    Frames.write(device.getStream(), packageName, rmBytes);
                 }
                 return 1;
             }

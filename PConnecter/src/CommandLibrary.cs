@@ -18,8 +18,8 @@ namespace PConnecter
      */
     public class CommandLibrary{
         //For every command (system or other), there must be a CommendDef object (including system commands).
-        private const int COMMAND_RECEIVED = 0;
-        private const int COMMAND_SEND = 1;
+        internal const int COMMAND_RECEIVED = 0;
+        internal const int COMMAND_SEND = 1;
 
         /**
          * This parameter defines whether the library is ready to be used or not

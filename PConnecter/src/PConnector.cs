@@ -40,7 +40,7 @@ namespace PConnecter
 
         private static void onLibraryChanged(Object o, librarychangeEventArgs e)
         {
-            RemoteMessage remoteMessage = new RemoteMessage(1, 1);
+            RemoteMessage remoteMessage = new RemoteMessage(1, CommandLibrary.COMMAND_SEND);
             remoteMessage.putAttribute("data", CommandLibrary.getBytesRemoteCommand(e.commandDef));
             sendMessage(ConnID, DeviceID, 0, remoteMessage.getAllData());
         }
@@ -82,7 +82,7 @@ namespace PConnecter
          */
         internal static void sendLib()
         {
-            RemoteMessage remoteMessage = new RemoteMessage(0, 1);
+            RemoteMessage remoteMessage = new RemoteMessage(0, CommandLibrary.COMMAND_SEND);
             remoteMessage.putAttribute("data", CommandLibrary.getBytesRemoteLibrary());
             sendMessage(ConnID, DeviceID, 0, remoteMessage.getAllData());
             CommandLibrary.published = true;
@@ -90,7 +90,7 @@ namespace PConnecter
 
         internal static void sendRegAck(int Id)
         {
-            RemoteMessage remoteMessage = new RemoteMessage(5, 1);
+            RemoteMessage remoteMessage = new RemoteMessage(5, CommandLibrary.COMMAND_SEND);
             remoteMessage.putAttribute("id", new byte[] { (byte)Id });
             sendMessage(ConnID, DeviceID, 0, remoteMessage.getAllData());
             CommandLibrary.published = true;
@@ -231,7 +231,7 @@ namespace PConnecter
                     
                 try
                     {
-                        RemoteMessage rmReceived = new RemoteMessage(rmBytes, 0);
+                        RemoteMessage rmReceived = new RemoteMessage(rmBytes, CommandLibrary.COMMAND_RECEIVED);
                         Thread executeThread = new Thread(executeReceivedMessage);
                         executeThread.Start(rmReceived);
 
@@ -282,7 +282,7 @@ namespace PConnecter
 
         internal static void sendAck(int ID)
         {
-            RemoteMessage remoteMessage = new RemoteMessage(4, 1);
+            RemoteMessage remoteMessage = new RemoteMessage(4, CommandLibrary.COMMAND_SEND);
             remoteMessage.putAttribute("id", new byte[] { (byte)ID });
             sendMessage(remoteMessage);
             CommandLibrary.published = true;

@@ -8,11 +8,6 @@ using System.IO;
 
 namespace InTheHand.Net.Bluetooth
 {
-    public enum RadioMode
-    {
-        Connectable
-    }
-
     public class BluetoothRadio
     {
         public BluetoothAddress LocalAddress;
@@ -49,11 +44,6 @@ namespace InTheHand.Net.Bluetooth
                 }
                 return radio;
             }
-        }
-
-        public RadioMode Mode
-        {
-            get { return RadioMode.Connectable; }
         }
 
         /// <summary>

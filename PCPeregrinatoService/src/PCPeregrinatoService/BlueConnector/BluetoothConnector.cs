@@ -197,11 +197,8 @@ namespace PCPeregrinatoService.BlueConnector
                 return "<Bluetooth-Address>";
             }
 
-            var mode = radio.Mode;
-
             // The "C" format gives the address as colon-separated hex pairs.
-            string addres = radio.LocalAddress.ToString("C");
-            return addres;
+            return radio.LocalAddress.ToString("C");
         }
 
         public override RemoteDevice showAddDialog(IWin32Window parent)

@@ -185,7 +185,6 @@ namespace PCPeregrinatoService.UI
         /// </summary>
         private void onLayoutChanged(object sender, LayoutEventArgs e)
         {
-            int tabWidth = (int)(sender as TabPage).Tag;
             TabPageConnection tabPage = (sender as TabPageConnection);
             if (tabPage.scList.lbList != null && tabPage.scList.lbList.Count > 0)
             {

@@ -9,20 +9,20 @@ using System.Threading;
 namespace PCPeregrinatoService.BlueConnector
 {
     /// <summary>
-    /// mmDevice identifies the peer; mmRemoteDevice is the live client and stays null until a
+    /// remoteEndPoint identifies the peer; remoteClient is the live client and stays null until a
     /// connect succeeds.
     /// </summary>
     public class BTRemoteDevice :RemoteDevice
     {
-        public BluetoothClient mmRemoteDevice = null;
+        public BluetoothClient remoteClient = null;
         private Guid ServiceName = new Guid("{50d6552c-996d-45bb-9876-b6092ecce88a}");
-        public BluetoothEndPoint  mmDevice;
+        public BluetoothEndPoint  remoteEndPoint;
 
 
 
         #region Override Methods
         /// <summary>
-        /// If the endpoint cannot be built, mmDevice stays null and later name, attribute or
+        /// If the endpoint cannot be built, remoteEndPoint stays null and later name, attribute or
         /// connect calls fail.
         /// </summary>
         public BTRemoteDevice(BluetoothAddress btAddr, int ConnID)
@@ -30,17 +30,17 @@ namespace PCPeregrinatoService.BlueConnector
         {
             try
             {
-                mmDevice = new BluetoothEndPoint(btAddr, ServiceName);
+                remoteEndPoint = new BluetoothEndPoint(btAddr, ServiceName);
             }
             catch (Exception e) { }
-            mmRemoteDevice = null;
+            remoteClient = null;
         }
 
         public BTRemoteDevice(BluetoothEndPoint bt, int connid)
             : base(connid)
         {
-            mmDevice = bt;
-            mmRemoteDevice = null;
+            remoteEndPoint = bt;
+            remoteClient = null;
         }
 
         /// <summary>
@@ -52,8 +52,8 @@ namespace PCPeregrinatoService.BlueConnector
         {
             if (bt.Connected)
             {
-                mmDevice = bt.RemoteEndPoint;
-                mmRemoteDevice = bt;
+                remoteEndPoint = bt.RemoteEndPoint;
+                remoteClient = bt;
             }
             else
             {
@@ -64,7 +64,7 @@ namespace PCPeregrinatoService.BlueConnector
         public override string getName()
         {
             BluetoothClient bc = new BluetoothClient();
-            string name = bc.GetRemoteMachineName(mmDevice.Address);
+            string name = bc.GetRemoteMachineName(remoteEndPoint.Address);
             bc.Close();
             return name;
         }
@@ -76,11 +76,11 @@ namespace PCPeregrinatoService.BlueConnector
             {
                 // Takes the text after the first colon. When there is none, the index throws and
                 // the full address string is used.
-                Address = mmDevice.Address.Sap.ToString().Split(':')[1];
+                Address = remoteEndPoint.Address.Sap.ToString().Split(':')[1];
             }
             catch (Exception e)
             {
-                Address = mmDevice.Address.ToString();
+                Address = remoteEndPoint.Address.ToString();
 
             }
             return Address;
@@ -116,12 +116,12 @@ namespace PCPeregrinatoService.BlueConnector
                     // The Connected flags only reflect the last operation. A zero-timeout read
                     // poll that finds the socket readable with a zero-byte peek means the peer
                     // closed. Peek leaves any data in place for the stream reader.
-                    if (mmRemoteDevice != null && mmRemoteDevice.Connected && mmRemoteDevice.Client.Connected)
+                    if (remoteClient != null && remoteClient.Connected && remoteClient.Client.Connected)
                     {
-                        if (mmRemoteDevice.Client.Poll(0,System.Net.Sockets.SelectMode.SelectRead))
+                        if (remoteClient.Client.Poll(0,System.Net.Sockets.SelectMode.SelectRead))
                         {
                             byte[] ff = new byte[1];
-                            if (mmRemoteDevice.Client.Receive(ff, System.Net.Sockets.SocketFlags.Peek) == 0)
+                            if (remoteClient.Client.Receive(ff, System.Net.Sockets.SocketFlags.Peek) == 0)
                                 return false;
                             return true;
                         }
@@ -159,16 +159,16 @@ namespace PCPeregrinatoService.BlueConnector
             {
                 try
                 {
-                    // On a first connect mmRemoteDevice is null; the resulting exception is
+                    // On a first connect remoteClient is null; the resulting exception is
                     // ignored.
-                    mmRemoteDevice.Close();
+                    remoteClient.Close();
                 }
                 catch(Exception e){}
                 BluetoothClient client = new BluetoothClient();
-                client.Connect(mmDevice);
+                client.Connect(remoteEndPoint);
                 // Assigned only after Connect succeeds, so IsConnected stays false during the
                 // attempt.
-                mmRemoteDevice = client;
+                remoteClient = client;
                  
                 onConnected(new connectionEventArgs(this));
             }
@@ -183,8 +183,8 @@ namespace PCPeregrinatoService.BlueConnector
         /// </summary>
         public override void disconnect()
         {
-            mmRemoteDevice.Close();
-            OnEventDiconnected(new connectionEventArgs(this));
+            remoteClient.Close();
+            OnEventDisconnected(new connectionEventArgs(this));
         }
         /// <summary>
         /// Raises disconnected, then starts a new attempt unless one is already running.
@@ -193,8 +193,8 @@ namespace PCPeregrinatoService.BlueConnector
         {
             try
             {
-                mmRemoteDevice.Close();
-                OnEventDiconnected(new connectionEventArgs(this));
+                remoteClient.Close();
+                OnEventDisconnected(new connectionEventArgs(this));
             }
             catch (Exception e) { }
             if (!IsConnected)
@@ -210,11 +210,11 @@ namespace PCPeregrinatoService.BlueConnector
         /// </summary>
         public Stream Stream
         {
-            get { return mmRemoteDevice.GetStream(); }
+            get { return remoteClient.GetStream(); }
         }
         public override Stream getStream()
         {
-            return mmRemoteDevice.GetStream();
+            return remoteClient.GetStream();
         }
         #endregion
     }

@@ -57,15 +57,15 @@ namespace PCPeregrinatoService.BlueConnector
         {
             try
             {
-                BluetoothListener developerControl = (BluetoothListener)result.AsyncState;
+                BluetoothListener listener = (BluetoothListener)result.AsyncState;
                 if (doListen)
                 {
                     // The next accept is queued before this one is ended. A failure in EndAccept,
                     // or from BTRemoteDevice on a client that is not connected, still leaves
                     // accepting armed. Only clearing doListen ends the chain, at the next
                     // callback.
-                    developerControl.BeginAcceptBluetoothClient(new AsyncCallback(deviceFound), developerControl);
-                    BluetoothClient client = developerControl.EndAcceptBluetoothClient(result);
+                    listener.BeginAcceptBluetoothClient(new AsyncCallback(deviceFound), listener);
+                    BluetoothClient client = listener.EndAcceptBluetoothClient(result);
                     BTRemoteDevice dv = new BTRemoteDevice(client, ConnID);
                     OnRemoteDeviceFound(new DeviceFoundEventArgs(dv));
 

@@ -29,7 +29,7 @@ namespace PCPeregrinatoService.Connections
             if (EventConnected != null)
                 EventConnected(new object(), e);
         }
-        public void OnEventDiconnected(connectionEventArgs e)
+        public void OnEventDisconnected(connectionEventArgs e)
         {
             if (EventDisconnected != null)
                 EventDisconnected(new object(), e);
